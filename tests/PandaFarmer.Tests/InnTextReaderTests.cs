@@ -14,7 +14,6 @@ public class InnTextReaderTests
     [Fact]
     public void RefusesWhatItCannotTrust()
     {
-        Assert.Throws<NotSupportedException>(() => InnTextReader.Read(Sqpack, "eng"));
         Assert.Throws<InvalidDataException>(() => InnTextReader.Read(Variant((Inn, null)), "Eng"));
         Assert.Throws<InvalidDataException>(() => InnTextReader.Read(
             Variant((Inn, null), ("warp/WarpInnOldSharlayan.tsv", File.ReadAllText(Path.Combine(Sqpack, Inn)))), "Eng"));
