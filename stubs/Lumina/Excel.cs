@@ -38,9 +38,9 @@ public sealed class ExcelModule(string folder)
         var lines = File.ReadAllLines(path).Where(line => line.Length > 0).Select(line => line.Split('\t')).ToArray();
         // A row id is `row` in a plain sheet and `row.subrow` in a subrow sheet.
         var rows = lines[1..].Select(fields => (Id: fields[0].Split('.'), Values: fields[1..]))
-            .OrderBy(r => uint.Parse(r.Id[0], CultureInfo.InvariantCulture))
-            .ThenBy(r => r.Id.Length > 1 ? ushort.Parse(r.Id[1], CultureInfo.InvariantCulture) : 0)
-            .Select(r => (uint.Parse(r.Id[0], CultureInfo.InvariantCulture), r.Values)).ToArray();
+            .Select(r => (RowId: uint.Parse(r.Id[0], CultureInfo.InvariantCulture),
+                SubrowId: r.Id.Length > 1 ? ushort.Parse(r.Id[1], CultureInfo.InvariantCulture) : 0, r.Values))
+            .OrderBy(r => r.RowId).ThenBy(r => r.SubrowId).Select(r => (r.RowId, r.Values)).ToArray();
         return (language, lines[0].Select(ExcelColumnDefinition.Parse).ToArray(), rows);
     }
 }
