@@ -101,18 +101,19 @@ public static class MogpendiumReader
             uint instanceId = Relation("InstanceContent", id, 8, "UInt16:138");
             return Duty(instanceId);
         }
-        string Truth(uint id)
+        string GateName(uint id)
         {
             // Only GATE ids 1, 5, 6, 7 and 8 map to a text row (for example 6 gives row 161); any
             // other id throws, and the caller then falls back to the placeholder name.
-            uint instanceId = id is 1 ? 91u : id is 5 or 6 or 7 or 8 ? id switch
+            return Replacement("GoldSaucerTextData", id switch
             {
+                1 => 91u,
                 5 => 71u,
                 6 => 161u,
                 7 => 171u,
-                _ => 181u
-            } : throw new InvalidDataException("Unverified GATE title");
-            return Replacement("GoldSaucerTextData", instanceId, 0);
+                8 => 181u,
+                _ => throw new InvalidDataException("Unverified GATE title")
+            }, 0);
         }
         string Summary(int id)
         {
@@ -239,7 +240,7 @@ public static class MogpendiumReader
                 name = type switch
                 {
                     1 => Dungeon(locationId),
-                    2 => Truth(locationId),
+                    2 => GateName(locationId),
                     3 => Name("PlaceName", Relation("TerritoryType", locationId, 5, "UInt16:32"), 0, 0),
                     4 => Replacement("EventItem", Relation("MobHuntOrderType", locationId, 2, "UInt32:4"), 0),
                     5 => RouletteName(Relation("TreasureHuntRank", locationId, 2, "Int32:4")),
