@@ -93,9 +93,9 @@ public static class MogpendiumReader
                 throw new InvalidDataException("Incompatible name schema " + name);
             return sheet.GetRow(id).ReadStringColumn(column).ToString();
         }
-        // Id 0 returns an empty name without reading the item sheet, so a season without a
-        // roulette item still serializes.
-        string RouletteName(uint id) => id is 0 ? "" : Name("Item", id, 9, 12);
+        // Id 0 returns an empty name without reading the item sheet, so a season without an
+        // item still serializes.
+        string ItemName(uint id) => id is 0 ? "" : Name("Item", id, 9, 12);
         string Dungeon(uint id)
         {
             uint instanceId = Relation("InstanceContent", id, 8, "UInt16:138");
@@ -115,7 +115,7 @@ public static class MogpendiumReader
                 _ => throw new InvalidDataException("Unverified GATE title")
             }, 0);
         }
-        string Summary(int id)
+        string AddonText(int id)
         {
             if (id is 0) return "";
             var sheet = Sheet("Addon");
@@ -127,7 +127,7 @@ public static class MogpendiumReader
         string Replacement(string name, uint id, int column)
         {
             // Instance and public content names are resolved through their duty row rather than
-            // read from column 3, and item column 0 goes through the roulette name rule, so a
+            // read from column 3, and item column 0 goes through the item name rule, so a
             // macro that asks for these fields gets the duty or item name.
             if (name is "InstanceContent" && column == 3) return Dungeon(id);
             if (name is "PublicContent" && column == 3)
@@ -135,7 +135,7 @@ public static class MogpendiumReader
                 uint instanceId = Relation("PublicContent", id, 9, "UInt16:34");
                 return Duty(instanceId);
             }
-            if (name is "Item" && column == 0) return RouletteName(id);
+            if (name is "Item" && column == 0) return ItemName(id);
             var sheet = Sheet(name);
             var row = sheet.GetRow(id);
             var definition = sheet.Columns[column];
@@ -155,9 +155,9 @@ public static class MogpendiumReader
             Convert.ToInt32(s.ReadColumn(1), CultureInfo.InvariantCulture),
             Convert.ToInt32(s.ReadColumn(2), CultureInfo.InvariantCulture),
             Text(modern ? Convert.ToInt32(s.ReadColumn(16), CultureInfo.InvariantCulture) : Convert.ToInt32(s.ReadColumn(11), CultureInfo.InvariantCulture)),
-            (uint)Convert.ToInt32(s.ReadColumn(5), CultureInfo.InvariantCulture), RouletteName((uint)Convert.ToInt32(s.ReadColumn(5), CultureInfo.InvariantCulture)),
+            (uint)Convert.ToInt32(s.ReadColumn(5), CultureInfo.InvariantCulture), ItemName((uint)Convert.ToInt32(s.ReadColumn(5), CultureInfo.InvariantCulture)),
             modern ? (uint)Convert.ToInt32(s.ReadColumn(6), CultureInfo.InvariantCulture) : 0,
-            modern ? RouletteName((uint)Convert.ToInt32(s.ReadColumn(6), CultureInfo.InvariantCulture)) : "",
+            modern ? ItemName((uint)Convert.ToInt32(s.ReadColumn(6), CultureInfo.InvariantCulture)) : "",
             Enumerable.Range(0, 4).Select(c => Convert.ToInt32(s.ReadColumn(modern ? 7 + c * 2 : 6 + c), CultureInfo.InvariantCulture)).ToImmutableArray(),
             Enumerable.Range(0, 4).Select(c => modern ? Convert.ToInt32(s.ReadColumn(8 + c * 2), CultureInfo.InvariantCulture) : 0).ToImmutableArray());
         MogContent ReadContent(RawRow c)
@@ -181,9 +181,9 @@ public static class MogpendiumReader
             };
             var renderer = new MogpendiumText(Replacement, variables);
 
-            string category = renderer.Render(Summary(Convert.ToInt32(types.GetRow(Convert.ToUInt32(c.ReadColumn(0), CultureInfo.InvariantCulture)).ReadColumn(1), CultureInfo.InvariantCulture)), 0);
+            string category = renderer.Render(AddonText(Convert.ToInt32(types.GetRow(Convert.ToUInt32(c.ReadColumn(0), CultureInfo.InvariantCulture)).ReadColumn(1), CultureInfo.InvariantCulture)), 0);
             if (string.IsNullOrWhiteSpace(category)) category = "CSBonusContentType#" + Convert.ToInt32(c.ReadColumn(0), CultureInfo.InvariantCulture);
-            string summary = renderer.Render(Summary(Convert.ToInt32(types.GetRow(Convert.ToUInt32(c.ReadColumn(0), CultureInfo.InvariantCulture)).ReadColumn(3), CultureInfo.InvariantCulture)), 0);
+            string summary = renderer.Render(AddonText(Convert.ToInt32(types.GetRow(Convert.ToUInt32(c.ReadColumn(0), CultureInfo.InvariantCulture)).ReadColumn(3), CultureInfo.InvariantCulture)), 0);
             // Type 5 content with a single destination swaps its summary for a fixed Addon text,
             // and only for deep dungeon (link 9) or instance (link 1) targets.
             if (Convert.ToInt32(c.ReadColumn(0), CultureInfo.InvariantCulture) == 5 && destinations.Length == 1)
@@ -209,16 +209,16 @@ public static class MogpendiumReader
                         ["lnum4"] = duty.RowId.ToString(),
                         ["lnum5"] = variables["lnum8"]
                     });
-                    summary = macro.Render(Summary(15955), 0);
+                    summary = macro.Render(AddonText(15955), 0);
                 }
                 else if (duty.LinkType == 1)
                 {
-                    summary = renderer.Render(Summary(15922), 0);
+                    summary = renderer.Render(AddonText(15922), 0);
                 }
             }
 
             return new MogContent((int)c.RowId, Convert.ToInt32(c.ReadColumn(0), CultureInfo.InvariantCulture), category,
-                Summary(Convert.ToInt32(types.GetRow(Convert.ToUInt32(c.ReadColumn(0), CultureInfo.InvariantCulture)).ReadColumn(3), CultureInfo.InvariantCulture)), destinations,
+                AddonText(Convert.ToInt32(types.GetRow(Convert.ToUInt32(c.ReadColumn(0), CultureInfo.InvariantCulture)).ReadColumn(3), CultureInfo.InvariantCulture)), destinations,
                 Convert.ToInt32(c.ReadColumn(3), CultureInfo.InvariantCulture), Enumerable.Range(4, 5).Select(i => Convert.ToInt32(c.ReadColumn(i), CultureInfo.InvariantCulture)).ToImmutableArray(),
                 Enumerable.Range(9, 5).Select(i => Convert.ToInt32(c.ReadColumn(i), CultureInfo.InvariantCulture)).ToImmutableArray(), summary);
         }
@@ -243,8 +243,8 @@ public static class MogpendiumReader
                     2 => GateName(locationId),
                     3 => Name("PlaceName", Relation("TerritoryType", locationId, 5, "UInt16:32"), 0, 0),
                     4 => Replacement("EventItem", Relation("MobHuntOrderType", locationId, 2, "UInt32:4"), 0),
-                    5 => RouletteName(Relation("TreasureHuntRank", locationId, 2, "Int32:4")),
-                    6 => RouletteName(Relation("FishParameter", locationId, 4, "Int32:20")),
+                    5 => ItemName(Relation("TreasureHuntRank", locationId, 2, "Int32:4")),
+                    6 => ItemName(Relation("FishParameter", locationId, 4, "Int32:20")),
                     7 => Name("ENpcResident", locationId, 0, 0),
                     8 => Duty(Relation("PublicContent", locationId, 9, "UInt16:34")),
                     9 => Name("DeepDungeon", locationId, 35, 56),
@@ -266,7 +266,7 @@ public static class MogpendiumReader
                 (uint)(type == 1 ? (int)Relation("InstanceContent", locationId, 8, "UInt16:138") : 0));
         }
         // The layout tag records which season layout was found, so readers of the JSON can tell
-        // whether the second roulette item and the second target series are real or zero.
+        // whether the bonus item and the second target series are real or zero.
         string json = JsonSerializer.Serialize(new MogCatalog(language, modern ? "CSBonus-18/9" : "CSBonus-13/8",
             seasons.Where(s => Convert.ToInt32(s.ReadColumn(1), CultureInfo.InvariantCulture) != 0).Select(ReadSeason).ToImmutableArray(),
             missions.Select(p => new MogPool((int)p.RowId, p.Select(r => ImmutableArray.Create(
