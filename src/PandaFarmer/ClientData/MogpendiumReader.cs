@@ -96,11 +96,7 @@ public static class MogpendiumReader
         // Id 0 returns an empty name without reading the item sheet, so a season without an
         // item still serializes.
         string ItemName(uint id) => id is 0 ? "" : Name("Item", id, 9, 12);
-        string Dungeon(uint id)
-        {
-            uint instanceId = Relation("InstanceContent", id, 8, "UInt16:138");
-            return Duty(instanceId);
-        }
+        string Dungeon(uint id) => Duty(Relation("InstanceContent", id, 8, "UInt16:138"));
         string GateName(uint id)
         {
             // Only GATE ids 1, 5, 6, 7 and 8 map to a text row (for example 6 gives row 161); any
@@ -130,11 +126,7 @@ public static class MogpendiumReader
             // read from column 3, and item column 0 goes through the item name rule, so a
             // macro that asks for these fields gets the duty or item name.
             if (name is "InstanceContent" && column == 3) return Dungeon(id);
-            if (name is "PublicContent" && column == 3)
-            {
-                uint instanceId = Relation("PublicContent", id, 9, "UInt16:34");
-                return Duty(instanceId);
-            }
+            if (name is "PublicContent" && column == 3) return Duty(Relation("PublicContent", id, 9, "UInt16:34"));
             if (name is "Item" && column == 0) return ItemName(id);
             var sheet = Sheet(name);
             var row = sheet.GetRow(id);
@@ -154,10 +146,10 @@ public static class MogpendiumReader
             (int)s.RowId,
             Convert.ToInt32(s.ReadColumn(1), CultureInfo.InvariantCulture),
             Convert.ToInt32(s.ReadColumn(2), CultureInfo.InvariantCulture),
-            Text(modern ? Convert.ToInt32(s.ReadColumn(16), CultureInfo.InvariantCulture) : Convert.ToInt32(s.ReadColumn(11), CultureInfo.InvariantCulture)),
-            (uint)Convert.ToInt32(s.ReadColumn(5), CultureInfo.InvariantCulture), ItemName((uint)Convert.ToInt32(s.ReadColumn(5), CultureInfo.InvariantCulture)),
-            modern ? (uint)Convert.ToInt32(s.ReadColumn(6), CultureInfo.InvariantCulture) : 0,
-            modern ? ItemName((uint)Convert.ToInt32(s.ReadColumn(6), CultureInfo.InvariantCulture)) : "",
+            Text(Convert.ToInt32(s.ReadColumn(modern ? 16 : 11), CultureInfo.InvariantCulture)),
+            Convert.ToUInt32(s.ReadColumn(5), CultureInfo.InvariantCulture), ItemName(Convert.ToUInt32(s.ReadColumn(5), CultureInfo.InvariantCulture)),
+            modern ? Convert.ToUInt32(s.ReadColumn(6), CultureInfo.InvariantCulture) : 0,
+            modern ? ItemName(Convert.ToUInt32(s.ReadColumn(6), CultureInfo.InvariantCulture)) : "",
             Enumerable.Range(0, 4).Select(c => Convert.ToInt32(s.ReadColumn(modern ? 7 + c * 2 : 6 + c), CultureInfo.InvariantCulture)).ToImmutableArray(),
             Enumerable.Range(0, 4).Select(c => modern ? Convert.ToInt32(s.ReadColumn(8 + c * 2), CultureInfo.InvariantCulture) : 0).ToImmutableArray());
         MogContent ReadContent(RawRow c)
@@ -263,17 +255,16 @@ public static class MogpendiumReader
                     .Select(i => Convert.ToUInt32(row.ReadColumn(i), CultureInfo.InvariantCulture))
                     .Where(q => q != 0).ToImmutableArray(),
                 Convert.ToUInt32(row.ReadColumn(7), CultureInfo.InvariantCulture),
-                (uint)(type == 1 ? (int)Relation("InstanceContent", locationId, 8, "UInt16:138") : 0));
+                type == 1 ? Relation("InstanceContent", locationId, 8, "UInt16:138") : 0);
         }
         // The layout tag records which season layout was found, so readers of the JSON can tell
         // whether the bonus item and the second target series are real or zero.
-        string json = JsonSerializer.Serialize(new MogCatalog(language, modern ? "CSBonus-18/9" : "CSBonus-13/8",
+        return JsonSerializer.Serialize(new MogCatalog(language, modern ? "CSBonus-18/9" : "CSBonus-13/8",
             seasons.Where(s => Convert.ToInt32(s.ReadColumn(1), CultureInfo.InvariantCulture) != 0).Select(ReadSeason).ToImmutableArray(),
             missions.Select(p => new MogPool((int)p.RowId, p.Select(r => ImmutableArray.Create(
                 Convert.ToInt32(r.ReadColumn(0), CultureInfo.InvariantCulture),
                 Convert.ToInt32(r.ReadColumn(1), CultureInfo.InvariantCulture)))
                 .ToImmutableArray())).ToImmutableArray(),
             content.Where(c => c.RowId != 0).Select(ReadContent).ToImmutableArray()));
-        return json;
     }
 }
