@@ -193,7 +193,7 @@ public static class MogpendiumReader
                         _ => throw new InvalidDataException("Unsupported DeepDungeon schema")
                     };
                     uint index = Relation("DeepDungeon", duty.RowId, 18, "UInt8:" + floor);
-                    var macro = new MogpendiumText(Replacement, new Dictionary<string, string>
+                    var floorRenderer = new MogpendiumText(Replacement, new Dictionary<string, string>
                     {
                         ["lstr1"] = duty.Name,
                         ["lnum2"] = index.ToString(),
@@ -201,7 +201,7 @@ public static class MogpendiumReader
                         ["lnum4"] = duty.RowId.ToString(),
                         ["lnum5"] = variables["lnum8"]
                     });
-                    summary = macro.Render(AddonText(15955), 0);
+                    summary = floorRenderer.Render(AddonText(15955), 0);
                 }
                 else if (duty.LinkType == 1)
                 {

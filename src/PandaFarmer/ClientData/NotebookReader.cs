@@ -12,7 +12,7 @@ public static class NotebookReader
     /// </summary>
     public static Dictionary<int, string> Read(string sqpack, string language)
     {
-        var lumina = language switch
+        var locale = language switch
         {
             "Eng" => Language.English,
             "Jap" => Language.Japanese,
@@ -26,14 +26,14 @@ public static class NotebookReader
         };
 
         using var data = new GameData(sqpack);
-        var sheet = data.Excel.GetSheet<RawRow>(lumina, "VVDNotebookContents")
+        var sheet = data.Excel.GetSheet<RawRow>(locale, "VVDNotebookContents")
             ?? throw new InvalidDataException("Notebook sheet is unavailable.");
         // Layout is compared as type:offset pairs in column order; any added, moved or retyped
         // column is rejected.
         if (string.Join(",", sheet.Columns.Select(column => $"{column.Type}:{column.Offset}")) !=
             "Int32:8,Int32:12,String:0,String:4")
             throw new InvalidDataException("Unsupported notebook contents schema.");
-        if (sheet.Language != lumina)
+        if (sheet.Language != locale)
             throw new InvalidDataException("Notebook language did not match the requested client locale.");
 
         var result = new Dictionary<int, string>();
@@ -54,7 +54,7 @@ public static class NotebookReader
         if (result.Count == 0)
             throw new InvalidDataException("No known notebook records exist in this client.");
 
-        var series = data.Excel.GetSheet<RawRow>(lumina, "VVDNotebookSeries");
+        var series = data.Excel.GetSheet<RawRow>(locale, "VVDNotebookSeries");
         if (series is not null)
         {
             var schemaIsKnown = series.Columns.Count is 13 or 14;
