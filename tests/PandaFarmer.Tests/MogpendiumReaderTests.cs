@@ -28,6 +28,15 @@ public class MogpendiumReaderTests
     }
 
     [Fact]
+    public void KeepsATargetWhoseInstanceRowIsMissing()
+    {
+        var target = Read(Variant(("CSBonusContentIdentifier.tsv",
+            Edit("CSBonusContentIdentifier.tsv", "\n1\t1\t1\t", "\n1\t1\t99\t"))))
+            .Contents.Single(c => c.Id == 1).Targets[0];
+        Assert.Equal(("InstanceContent#99 (name unavailable)", 0u), (target.Name, target.ContentFinderId));
+    }
+
+    [Fact]
     public void ReadsTheOlderSeasonLayout()
     {
         var catalog = Read(Variant(("CSBonusSeason.tsv", string.Join('\n',

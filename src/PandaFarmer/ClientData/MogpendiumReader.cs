@@ -227,8 +227,10 @@ public static class MogpendiumReader
                 7 => "ENpcResident", 8 => "PublicContent", 9 => "DeepDungeon", 10 => "DynamicEvent", _ => "UnresolvedLinkType" + type
             };
             string name;
+            uint contentFinderId = 0;
             try
             {
+                if (type == 1) contentFinderId = Relation("InstanceContent", locationId, 8, "UInt16:138");
                 name = type switch
                 {
                     1 => Dungeon(locationId),
@@ -255,7 +257,7 @@ public static class MogpendiumReader
                     .Select(i => Convert.ToUInt32(row.ReadColumn(i), CultureInfo.InvariantCulture))
                     .Where(q => q != 0).ToImmutableArray(),
                 Convert.ToUInt32(row.ReadColumn(7), CultureInfo.InvariantCulture),
-                type == 1 ? Relation("InstanceContent", locationId, 8, "UInt16:138") : 0);
+                contentFinderId);
         }
         // The layout tag records which season layout was found, so readers of the JSON can tell
         // whether the bonus item and the second target series are real or zero.
