@@ -233,7 +233,7 @@ public static class MogpendiumReader
                 if (type == 1) contentFinderId = Relation("InstanceContent", locationId, 8, "UInt16:138");
                 name = type switch
                 {
-                    1 => Dungeon(locationId),
+                    1 => Duty(contentFinderId),
                     2 => GateName(locationId),
                     3 => Name("PlaceName", Relation("TerritoryType", locationId, 5, "UInt16:32"), 0, 0),
                     4 => Replacement("EventItem", Relation("MobHuntOrderType", locationId, 2, "UInt32:4"), 0),
